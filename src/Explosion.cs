@@ -31,12 +31,11 @@ public class Explosion : MonoBehaviour
     }
 
     /// <summary>
-    /// explosiveGroup is not passed on, so members of the exploding group are not excluded from
-    /// damage here.
+    /// Members of the exploding group are not damaged by its blast.
     /// </summary>
     public void Explode(Vector3 position, float radius, float damageAmount, float force, ExplosiveCellGroup explosiveGroup)
     {
-        StartCoroutine(ExplosionInProgress(position, radius, damageAmount, force));
+        StartCoroutine(ExplosionInProgress(position, radius, damageAmount, force, explosiveGroup));
     }
 
     public IEnumerator ExplosionInProgress(Vector3 position, float radius, float damageAmount, float force, ExplosiveCellGroup explosiveGroup = null)

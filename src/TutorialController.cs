@@ -40,12 +40,24 @@ public class TutorialController : MonoBehaviour, IController
         public List<int> LevelNumbers;
     }
 
+    /// <summary>
+    /// Shows the current stage from its first step, unless it has been passed before.
+    /// </summary>
     public void StartTutorialStage()
     {
+        if (_passedStages.LevelNumbers.Contains(_currentStage.LevelNumber)) return;
+        IsTutorialInProgress = true;
+        _tutorialFade.SetActive(true);
+        _currentStage.StageObject.SetActive(true);
+        _currentStage.Steps.ForEach(step => step.SetActive(false));
+        _currentStep = -1;
+        ShowNextStep();
     }
 
     public void StartTutorialStage(SpecialTutorialStage tutorialStage)
     {
+        _currentStage = tutorialStage;
+        StartTutorialStage();
     }
 
     /// <summary>
@@ -87,6 +99,9 @@ public class TutorialController : MonoBehaviour, IController
 
     public void Initialize()
     {
+        _passedStages = JsonUtility.FromJson<PassedStagesList>(PlayerPrefs.GetString("Passed Stages List", "{\"LevelNumbers\":[]}"));
+        Container.Get<LevelController>().OnLevelStart += OnLevelLoad;
+
         //"Leaving" callback
         this.UpdateAsObservable().Where(x => Input.GetKeyDown(KeyCode.Escape) && IsTutorialInProgress).Subscribe(x => FinishTutorialStage());
     }

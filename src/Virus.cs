@@ -39,6 +39,7 @@ public class Virus : MonoBehaviour, IController
     private IDisposable _bonusDecreaseTimer;
     private IDisposable _enableLaserOnce;
     private IDisposable _laserTypeTimer;
+    private readonly CompositeDisposable _laserSubscriptions = new CompositeDisposable();
 
     Vector2 lastTapPosition;
 
@@ -68,8 +69,7 @@ public class Virus : MonoBehaviour, IController
 
     public void OnLevelLoad()
     {
-        // Subscriptions are added on each level load and tied to this object's lifetime, not to
-        // the level.
+        // The Virus outlives the level, so each load replaces the last level's laser subscriptions.
         InitLaser();
 
         var initCell = FindObjectOfType<InitialCell>();
@@ -103,6 +103,7 @@ public class Virus : MonoBehaviour, IController
 
     private void InitLaser()
     {
+        _laserSubscriptions.Clear();
         // Constant mode: the first tap turns the laser on for good, and it then keeps aiming at
         // the last held tap position every frame.
         if (Container.Get<LevelController>().IsLaserConstant)
@@ -116,12 +117,12 @@ public class Virus : MonoBehaviour, IController
                     LaserCanBeEnabled = false;
                     _isLaserEnabled = true;
                 }
-            });
+            }).AddTo(_laserSubscriptions);
 
             this.UpdateAsObservable().Where(_ => Input.GetMouseButton(0)).Subscribe(x =>
             {
            lastTapPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-            });
+            }).AddTo(_laserSubscriptions);
 
             this.UpdateAsObservable().Subscribe(x =>
             {
@@ -133,7 +134,7 @@ public class Virus : MonoBehaviour, IController
                 transform.rotation = Quaternion.Euler(0, 0, angle - 90);
                 _laserController.CastRay(lastTapPosition);
          
-            });
+            }).AddTo(_laserSubscriptions);
             return;
         }
 
@@ -148,7 +149,7 @@ public class Virus : MonoBehaviour, IController
             _laserInitialSparks.SetActive(true);
             Container.Get<AudioController>().PlaySound(SoundName.LaserStart);
             Container.Get<AudioController>().PlayLoopSound(SoundName.LaserMoving);
-        });
+        }).AddTo(_laserSubscriptions);
 
         this.UpdateAsObservable().Where(_ => Input.GetMouseButton(0) && !Container.Get<LevelController>().IsTutorialInProgress && Container.Get<LevelController>().IsLevelActive && !Container.Get<SectionInitializeController>().IsSectionInitializeInProgress).Subscribe(x =>
         {
@@ -157,14 +158,14 @@ public class Virus : MonoBehaviour, IController
             float angle = Mathf.Atan2(mousePos.y - transform.position.y, mousePos.x - transform.position.x) * Mathf.Rad2Deg;
             transform.rotation = Quaternion.Euler(0, 0, angle - 90);
             _laserController.CastRay(mousePos);
-        });
+        }).AddTo(_laserSubscriptions);
 
         this.UpdateAsObservable().Where(_ => Input.GetMouseButtonUp(0) && !Container.Get<LevelController>().IsTutorialInProgress && Container.Get<LevelController>().IsLevelActive && !Container.Get<SectionInitializeController>().IsSectionInitializeInProgress).Subscribe(x =>
         {
             DisableLaser();
 
             if (UseVirusMissiles) _virusMissilesController.DisableMissileLauncher();
-        });
+        }).AddTo(_laserSubscriptions);
     }
 
     public void DecreaseHealth(float amount)
@@ -182,8 +183,8 @@ public class Virus : MonoBehaviour, IController
                 {
                     _currentDamageEntries = 0;
                     SetLaserInvulnerability(false);
-                    return;
                 }
+                return;
             }
         }
 

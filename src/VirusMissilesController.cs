@@ -21,6 +21,7 @@ public class VirusMissilesController : MonoBehaviour
 
     private void Start()
     {
+        Container.Get<PoolController>().CreatePool<VirusMissile>(_virusMissilePrefab, _initialPoolSize);
     }
 
     public void EnableMissileLauncher()

@@ -1,0 +1,12 @@
+public enum SoundName
+{
+    Explosion,
+    LaserStart,
+    LaserMoving,
+    LaserDealDamage,
+    LaserEnd,
+    VirusDead,
+    VirusMove,
+    MainTheme,
+    ButtonUI
+}
