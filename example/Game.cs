@@ -7,10 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
-/// <summary>
-/// The host's part: boots the game at 60 frames a second and plays a player's commands, writing every
-/// log line to Out as it happens.
-/// </summary>
+/// <summary>The host: runs the game at 60 frames a second, plays a player's commands and writes the log to Out.</summary>
 public static class Game
 {
     public static TextWriter Out = Console.Out;
@@ -41,7 +38,11 @@ public static class Game
         {
             case "click": Click(argument); break;
             case "key": Engine.PressKey(Enum.Parse<KeyCode>(argument)); break;
-            case "load": SceneManager.LoadScene(argument); break;
+            case "load":
+                // As the editor plays a scene: once the game has started and no fade is running.
+                while (SceneLoader.GetActiveSceneName() == "Boot" || Container.Get<FadeController>().IsEnabled) Engine.Step();
+                SceneManager.LoadScene(argument);
+                break;
             case "wait": Engine.Run(float.Parse(argument)); return;
             case "show": Show(); return;
             case "touch":

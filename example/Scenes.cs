@@ -7,10 +7,7 @@ using UnityEngine.Experimental.U2D;
 using UnityEngine.UI;
 using static LaserController;
 
-/// <summary>
-/// The host's scenes in build order, built as the editor would: objects, components and serialized
-/// fields. Art is left blank.
-/// </summary>
+/// <summary>The host's scenes in build order, built as the editor would; art is left blank.</summary>
 public static class Scenes
 {
     public static void Register()
@@ -73,7 +70,7 @@ public static class Scenes
         Add<VirusMissile>(missile, ("_layerMask", (LayerMask)LayerMask.GetMask("Cell", "Mirror")));
         Engine.MakePrefab(missile);
         var launcher = Add<VirusMissilesController>(New("Missile Launcher", virus), ("_virusMissilePrefab", missile));
-        Add<Virus>(virus, ("_laserController", laserController), ("_virusMissilesController", launcher), ("_laserInitialSparks", sparks), ("_shield", shield));
+        Add<Virus>(virus, ("_laserController", laserController), ("_virusMissilesController", launcher), ("_laserInitialSparks", sparks), ("_shield", shield), ("UseVirusMissiles", true));
 
         // The project's physics settings: missiles pass through the Virus, its cell and each other.
         foreach (var layer in new[] { "Default", "Virus Location", "Missile" })

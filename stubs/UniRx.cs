@@ -86,7 +86,6 @@ namespace UniRx
         private readonly List<IDisposable> _items = new List<IDisposable>();
         public void Add(IDisposable item) => _items.Add(item);
 
-        /// <summary>Disposes every item and empties the collection.</summary>
         public void Clear()
         {
             _items.ForEach(item => item.Dispose());

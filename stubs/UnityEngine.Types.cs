@@ -82,12 +82,11 @@ public class SpriteRenderer : Renderer
     public Color color = new Color(1f, 1f, 1f);
 }
 
-/// <summary>Nothing is drawn here: the line keeps its ends and colours.</summary>
+/// <summary>Nothing is drawn here.</summary>
 public class LineRenderer : Renderer
 {
-    private readonly Vector3[] _positions = new Vector3[2];
     public Gradient colorGradient;
-    public void SetPosition(int index, Vector3 position) => _positions[index] = position;
+    public void SetPosition(int index, Vector3 position) { }
 }
 
 public class ParticleSystem : Component
@@ -247,7 +246,6 @@ public static class Debug
 public static class Random
 {
     private static readonly System.Random random = new System.Random();
-    /// <summary>Whole numbers from min up to, not including, max.</summary>
     public static int Range(int min, int max) => random.Next(min, max);
 }
 

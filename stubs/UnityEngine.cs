@@ -71,7 +71,6 @@ public class GameObject : Object
     public T[] GetComponentsInChildren<T>() =>
         components.OfType<T>().Concat(transform.children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>())).ToArray();
 
-    /// <summary>Finds an active object of the scene by name.</summary>
     public static GameObject Find(string name) => Engine.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
 
     internal void Destroy()

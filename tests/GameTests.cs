@@ -34,7 +34,7 @@ public class GameTests
     }
 
     private string Boot(params string[] commands) => Boot(true, commands);
-    private string Level(int number) => Boot("wait 1", "load Level " + number, "wait 0.5");
+    private string Level(int number) => Boot("load Level " + number, "wait 0.5");
     private static T Find<T>(string name = null) where T : Component => Object.FindObjectsOfType<T>().First(c => name == null || c.name == name);
     private static int Count(string text, string part) => text.Split(part).Length - 1;
     private static string Passed => PlayerPrefs.GetString("Passed Stages List");
@@ -154,7 +154,7 @@ public class GameTests
     [Fact]
     public void ConstantLaserStartsOnTheFirstTapAndKeepsAiming()
     {
-        Boot("wait 1");
+        Boot();
         Container.Get<LevelController>().IsLaserConstant = true;
         Play("load Level 2", "wait 0.5");
         var cell = Find<BaseCell>("Cell");
@@ -247,7 +247,6 @@ public class GameTests
     public void MissileLauncherFiresAtOnceThenAtItsRateFromThePool()
     {
         Level(2);
-        Container.Get<Virus>().UseVirusMissiles = true;
         Play("touch 0 0 3.2", "wait 1");
         var missiles = Container.Get<PoolController>().GetPoolObjects<VirusMissile>().ToList();
         Assert.Equal(11, missiles.Count);
@@ -330,7 +329,7 @@ public class GameTests
         Assert.False(tutorial.IsTutorialInProgress);
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal("{\"LevelNumbers\":[1]}", Passed);
-        Boot(false, "wait 1", "load Level 1", "wait 0.5");
+        Boot(false, "load Level 1", "wait 0.5");
         Assert.False(Container.Get<TutorialController>().IsTutorialInProgress);
     }
 
@@ -386,7 +385,7 @@ public class GameTests
     [Fact]
     public void FpsDisplayDrawsTheSmoothedFrameTime()
     {
-        Boot("wait 1", "load _Dev Scene", "wait 2");
+        Boot("load _Dev Scene", "wait 2");
         var label = GUI.labels.Single();
         Assert.Equal("16.7 ms (60 fps)", label.text);
         Assert.Equal(38, label.style.fontSize);
@@ -395,7 +394,7 @@ public class GameTests
     [Fact]
     public void SpaceSpawnsOneCopy()
     {
-        Boot("wait 1", "load _Dev Scene", "wait 0.1");
+        Boot("load _Dev Scene", "wait 0.1");
         var before = Object.FindObjectsOfType<SpriteRenderer>().Length;
         Play("key Space");
         Assert.Equal(before + 1, Object.FindObjectsOfType<SpriteRenderer>().Length);
@@ -404,7 +403,7 @@ public class GameTests
     [Fact]
     public void RoundSpawnCirclesServer2AndLeavesAGapTowardsServer1()
     {
-        Boot("wait 1", "load _Dev Scene", "wait 0.1");
+        Boot("load _Dev Scene", "wait 0.1");
         var offsets = Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.name == "Test Object(Clone)").Select(r => (Vector2)r.transform.position - new Vector2(0f, 3f)).ToList();
         Assert.Equal(1000, offsets.Count);
         Assert.All(offsets, offset => Assert.Equal(10f, offset.magnitude, 3));
