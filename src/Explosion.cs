@@ -52,9 +52,8 @@ public class Explosion : MonoBehaviour
         if (damageAmount > 0f)
         {
             var cellMask = LayerMask.GetMask("Cell");
-            // The damage query scales the already enlarged radius by 1.2 again and by
-            // localScale.x; a radius of 1 at scale 1 gives 1.44.
-            IEnumerable<BaseCell> cells = Physics2D.OverlapCircleAll(transform.position, GetComponent<CircleCollider2D>().radius * transform.localScale.x * RadiusModifier, cellMask).ToList().Select(x => x.GetComponent<BaseCell>());
+            // The damage query uses the trigger's radius scaled by localScale.x.
+            IEnumerable<BaseCell> cells = Physics2D.OverlapCircleAll(transform.position, GetComponent<CircleCollider2D>().radius * transform.localScale.x, cellMask).ToList().Select(x => x.GetComponent<BaseCell>());
             cells = cells.Where(x => !x.IsImmuneToExplosions);
 
             if (explosiveGroup != null) cells = cells.Where(x => !x.IsMemberOfGroup(explosiveGroup));

@@ -57,6 +57,7 @@ public class Virus : MonoBehaviour, IController
 
     private IDisposable _shieldBlinkDisposable;
     private int _shieldBlinkCounter;
+    private readonly CompositeDisposable _shieldTimers = new CompositeDisposable();
 
     public Vector2 LaserDamageZonePosition => _laserController.LaserDamageZonePosition;
 
@@ -273,12 +274,16 @@ public class Virus : MonoBehaviour, IController
 
         if (_shieldType == ShieldType.Duration)
         {
+            // A new pickup restarts the shield: the last one's timers and blinking stop.
+            _shieldTimers.Clear();
+            _shieldBlinkDisposable?.Dispose();
+            _shield.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
             Observable.Timer(TimeSpan.FromSeconds(_shieldDuration)).Subscribe(x =>
             {
                 _shieldBlinkDisposable?.Dispose();
                 SetLaserInvulnerability(false);
                 _shield.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
-            });
+            }).AddTo(_shieldTimers);
 
             // Blinking starts 2 seconds before expiry and steps alpha through 1, 0.5 and 0 every
             // 0.1 seconds.
@@ -291,7 +296,7 @@ public class Virus : MonoBehaviour, IController
                     else if (_shieldBlinkCounter % 3 == 1) _shield.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, .5f);
                     else if (_shieldBlinkCounter % 3 == 2) _shield.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
                 });
-            });
+            }).AddTo(_shieldTimers);
         }
     }
     #endregion

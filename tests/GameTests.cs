@@ -213,7 +213,11 @@ public class GameTests
         Assert.Equal(1.5f, virus.GetComponent<CircleCollider2D>().radius);
         Play("wait 3.15");
         Assert.Equal(.5f, shield.GetComponent<SpriteRenderer>().color.a);
-        Play("wait 2");
+        virus.SetLaserInvulnerability(true);
+        Assert.Equal(1f, shield.GetComponent<SpriteRenderer>().color.a);
+        Play("wait 2.5");
+        Assert.True(virus.IsVirusInvulnerable);
+        Play("wait 2.6");
         Assert.False(shield.activeSelf || virus.IsVirusInvulnerable);
         Assert.Equal(.8f, virus.GetComponent<CircleCollider2D>().radius);
     }
@@ -287,11 +291,11 @@ public class GameTests
         explosion.Explode(group.transform.position, 2f, 0f, 5f, group);
         Assert.Equal(new[] { true, false }, effects.Select(e => e.isPlaying));
         Play("wait 1.1");
-        explosion.Explode(group.transform.position, 2f, 50f, 0f, group);
+        explosion.Explode(group.transform.position, 2.5f, 50f, 0f, group);
         Assert.Contains("Sound Explosion", Play());
         Assert.True(effects[1].isPlaying);
         Assert.Equal(100f, explosion.GetComponent<PointEffector2D>().forceMagnitude);
-        Assert.Equal(new[] { 100f, 50f, 100f }, new[] { "Explosive Cell", "Neighbour Cell", "Shielded Cell" }.Select(n => Find<BaseCell>(n).Health));
+        Assert.Equal(new[] { 100f, 50f, 100f, 100f }, new[] { "Explosive Cell", "Neighbour Cell", "Shielded Cell", "Server" }.Select(n => Find<BaseCell>(n).Health));
         Play("wait 1.1");
         Assert.False(explosion.IsExploding || explosion.GetComponent<CircleCollider2D>().enabled);
         Assert.Equal(new Vector3(-100f, -200f), explosion.transform.position);
