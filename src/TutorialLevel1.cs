@@ -51,8 +51,8 @@ public class TutorialLevel1 : MonoBehaviour
 
         yield return new WaitForSeconds(1f);
 
-        Fade.DOColor(new Color(0, 0, 0, 0), 0.45f);
-        ServerArrow.GetComponent<SpriteRenderer>().DOColor(new Color(0, 0, 0, 0), 0.45f);
+        Fade.DOColor(Color.clear, 0.45f);
+        ServerArrow.GetComponent<SpriteRenderer>().DOColor(Color.clear, 0.45f);
 
         // Waits for the 0.45 s fade-out to finish before restoring the order and releasing the
         // tutorial flag.

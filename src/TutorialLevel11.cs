@@ -34,12 +34,12 @@ public class TutorialLevel11 : MonoBehaviour
         
         yield return new WaitForSeconds(2.5f);
 
-        ArrowSpecialCell.GetComponent<SpriteRenderer>().DOColor(new Color(0, 0, 0, 0), 0.45f);
-        ArrowFirewallCells.GetComponent<SpriteRenderer>().DOColor(new Color(0, 0, 0, 0), 0.45f);
+        ArrowSpecialCell.GetComponent<SpriteRenderer>().DOColor(Color.clear, 0.45f);
+        ArrowFirewallCells.GetComponent<SpriteRenderer>().DOColor(Color.clear, 0.45f);
         
         // The flag is cleared and the object destroyed only after the fade finishes, so input
         // stays blocked during the fade-out.
-        Fade.DOColor(new Color(0, 0, 0, 0), 0.45f).OnComplete(() =>
+        Fade.DOColor(Color.clear, 0.45f).OnComplete(() =>
         {
             Container.Get<LevelController>().IsTutorialInProgress = false;
             Destroy(gameObject);

@@ -29,8 +29,8 @@ public class TutorialLevel3 : MonoBehaviour
 
         yield return new WaitForSeconds(1.75f);
 
-        Fade.DOColor(new Color(0, 0, 0, 0), 0.45f);
-        Arrow.GetComponent<SpriteRenderer>().DOColor(new Color(0, 0, 0, 0), 0.45f);
+        Fade.DOColor(Color.clear, 0.45f);
+        Arrow.GetComponent<SpriteRenderer>().DOColor(Color.clear, 0.45f);
         
         // The flag is cleared here so the player can act and fire the laser at a barrier.
         Container.Get<LevelController>().IsTutorialInProgress = false;
@@ -60,7 +60,7 @@ public class TutorialLevel3 : MonoBehaviour
 
         yield return new WaitForSeconds(1f);
 
-        Fade.DOColor(new Color(0, 0, 0, 0), 0.45f).OnComplete(() =>
+        Fade.DOColor(Color.clear, 0.45f).OnComplete(() =>
         {
             Container.Get<LevelController>().IsTutorialInProgress = false;
             Destroy(gameObject);

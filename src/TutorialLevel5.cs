@@ -31,8 +31,8 @@ public class TutorialLevel5 : MonoBehaviour
 
         yield return new WaitForSeconds(1f);
 
-        Arrow.GetComponent<SpriteRenderer>().DOColor(new Color(0, 0, 0, 0), 0.45f);
-        Fade.DOColor(new Color(0, 0, 0, 0), 0.45f).OnComplete(() =>
+        Arrow.GetComponent<SpriteRenderer>().DOColor(Color.clear, 0.45f);
+        Fade.DOColor(Color.clear, 0.45f).OnComplete(() =>
         {
             Container.Get<LevelController>().IsTutorialInProgress = false;
             Destroy(gameObject);

@@ -277,12 +277,12 @@ public class Virus : MonoBehaviour, IController
             // A new pickup restarts the shield: the last one's timers and blinking stop.
             _shieldTimers.Clear();
             _shieldBlinkDisposable?.Dispose();
-            _shield.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
+            _shield.GetComponent<SpriteRenderer>().color = Color.white;
             Observable.Timer(TimeSpan.FromSeconds(_shieldDuration)).Subscribe(x =>
             {
                 _shieldBlinkDisposable?.Dispose();
                 SetLaserInvulnerability(false);
-                _shield.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
+                _shield.GetComponent<SpriteRenderer>().color = Color.white;
             }).AddTo(_shieldTimers);
 
             // Blinking starts 2 seconds before expiry and steps alpha through 1, 0.5 and 0 every
@@ -292,7 +292,7 @@ public class Virus : MonoBehaviour, IController
                 _shieldBlinkDisposable = Observable.Timer(TimeSpan.FromSeconds(.1f)).RepeatSafe().Subscribe(y =>
                 {
                     _shieldBlinkCounter++;
-                    if (_shieldBlinkCounter % 3 == 0) _shield.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 1f);
+                    if (_shieldBlinkCounter % 3 == 0) _shield.GetComponent<SpriteRenderer>().color = Color.white;
                     else if (_shieldBlinkCounter % 3 == 1) _shield.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, .5f);
                     else if (_shieldBlinkCounter % 3 == 2) _shield.GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
                 });

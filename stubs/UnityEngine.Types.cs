@@ -48,6 +48,7 @@ public static class Mathf
 {
     public const float PI = (float)Math.PI;
     public const float Rad2Deg = 180f / PI;
+    public const float Deg2Rad = PI / 180f;
     public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
     public static float Cos(float f) => (float)Math.Cos(f);
     public static float Sin(float f) => (float)Math.Sin(f);
@@ -61,6 +62,7 @@ public struct Color
     public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
     public static Color black => new Color(0f, 0f, 0f);
     public static Color gray => new Color(.5f, .5f, .5f);
+    public static Color white => new Color(1f, 1f, 1f);
     public static Color clear => new Color(0f, 0f, 0f, 0f);
     public static Color Lerp(Color x, Color y, float t) =>
         new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
