@@ -16,7 +16,7 @@ public class Explosion : MonoBehaviour
     public float ExplosionForce = 100f;
     public float Time = 1f;
 
-    private PointEffector2D _pointerEffector2D;
+    private PointEffector2D _pointEffector2D;
     private CircleCollider2D _circleCollider2D;
 
     private static readonly Vector3 InitialPos = new Vector3(-100f, -200f);
@@ -26,7 +26,7 @@ public class Explosion : MonoBehaviour
 
     private void Awake()
     {
-        _pointerEffector2D = GetComponent<PointEffector2D>();
+        _pointEffector2D = GetComponent<PointEffector2D>();
         _circleCollider2D = GetComponent<CircleCollider2D>();
     }
 
@@ -47,13 +47,13 @@ public class Explosion : MonoBehaviour
         // The trigger is 1.2 times the requested radius.
         _circleCollider2D.radius = radius * RadiusModifier;
         // A force of zero means the default ExplosionForce is used.
-        _pointerEffector2D.forceMagnitude = force == 0f ? ExplosionForce : force;
+        _pointEffector2D.forceMagnitude = force == 0f ? ExplosionForce : force;
 
         if (damageAmount > 0f)
         {
             var cellMask = LayerMask.GetMask("Cell");
             // The damage query uses the trigger's radius scaled by localScale.x.
-            IEnumerable<BaseCell> cells = Physics2D.OverlapCircleAll(transform.position, GetComponent<CircleCollider2D>().radius * transform.localScale.x, cellMask).ToList().Select(x => x.GetComponent<BaseCell>());
+            IEnumerable<BaseCell> cells = Physics2D.OverlapCircleAll(transform.position, _circleCollider2D.radius * transform.localScale.x, cellMask).Select(x => x.GetComponent<BaseCell>());
             cells = cells.Where(x => !x.IsImmuneToExplosions);
 
             if (explosiveGroup != null) cells = cells.Where(x => !x.IsMemberOfGroup(explosiveGroup));
