@@ -128,10 +128,9 @@ public class Virus : MonoBehaviour, IController
             this.UpdateAsObservable().Subscribe(x =>
             {
                 if (!_isLaserEnabled) return;
-                Vector2 dir = lastTapPosition;
                 // The sprite points along its local up axis, so 90 degrees are taken off the atan2
                 // angle.
-                float angle = Mathf.Atan2(dir.y - transform.position.y, dir.x - transform.position.x) * Mathf.Rad2Deg;
+                float angle = Mathf.Atan2(lastTapPosition.y - transform.position.y, lastTapPosition.x - transform.position.x) * Mathf.Rad2Deg;
                 transform.rotation = Quaternion.Euler(0, 0, angle - 90);
                 _laserController.CastRay(lastTapPosition);
          

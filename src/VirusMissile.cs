@@ -95,17 +95,17 @@ public class VirusMissile : MonoBehaviour, IPoolable
     /// <summary>
     /// Casts up to 100 units; with no hit the path ends at the 100-unit point along the heading.
     /// </summary>
-    private void CalculatePath(Vector2 _startPoint, Vector2 direction)
+    private void CalculatePath(Vector2 startPoint, Vector2 direction)
     {
         _movementPath = new List<Vector2>();
         _currentReflections = 0;
 
-        RaycastHit2D hitData = Physics2D.Raycast(_startPoint, (direction - _startPoint).normalized, 100f, _layerMask);
+        RaycastHit2D hitData = Physics2D.Raycast(startPoint, (direction - startPoint).normalized, 100f, _layerMask);
         if (hitData)
         {
             if (hitData.collider.gameObject.layer == LayerMask.NameToLayer("Mirror"))
             {
-                ReflectFurther(_startPoint, hitData);
+                ReflectFurther(startPoint, hitData);
             }
             else
             {
@@ -113,7 +113,7 @@ public class VirusMissile : MonoBehaviour, IPoolable
                 _currentReflections++;
             }
         }
-        else _movementPath.Add(_startPoint + (direction - _startPoint).normalized * 100f);
+        else _movementPath.Add(startPoint + (direction - startPoint).normalized * 100f);
     }
 
     /// <summary>
